@@ -1,0 +1,48 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+using TMPro;
+
+[ExecuteInEditMode]
+
+public class ColliderGrid : MonoBehaviour
+{   
+    //Grid settings
+    [SerializeField] private GameObject gridObj;
+    [SerializeField] private GameObject allColliders;
+    [Header("Rebuild Grid")]
+    [SerializeField] private bool gridIsReady;
+    float startX = -2.11f;
+    float startY = 3.83f;    
+    [SerializeField] public float gridSize = 0.469f;
+    int columns = 10;
+    int rows = 17;
+
+    void Update()
+    {
+        if (gridObj == null)
+            Debug.Log("No grid object!");
+
+        if (gridObj != null && !gridIsReady)
+        {
+            foreach (Transform col in allColliders.transform)
+            {
+                DestroyImmediate(col.gameObject);
+            }
+            for (int i = 0; i < rows; i++)
+            {
+                for (int j = 0; j < columns; j++)
+                {
+                    GameObject newGridObj = Instantiate(gridObj);
+                    newGridObj.transform.position = new Vector2(
+                                Mathf.Round((startX + j * gridSize) * 1000) / 1000,
+                                Mathf.Round((startY - i * gridSize) * 1000) / 1000);
+                    newGridObj.transform.SetParent(allColliders.transform);
+                }
+            }
+
+            gridIsReady = true;
+        }
+    }
+    
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TargetFPS : MonoBehaviour
+{
+    void Awake()
+    {
+        QualitySettings.vSyncCount = 1;
+    }
+}
