@@ -216,7 +216,7 @@ public class GameManager : MonoBehaviour
     public static void ControlSourceUpdate()
     {
         foreach (var source in buttonList)
-            if (source.myButtonInfo.index.Capacity > source.myButtonInfo.lineCounter)
+            if (source.myButtonInfo.index.Count > source.myButtonInfo.lineCounter)
                 source.isCompleted = false;
             else
                 source.isCompleted = true;

@@ -120,6 +120,7 @@ public class LevelCreationManager : MonoBehaviour
         {
             GameObject newTile = Instantiate(tilePrefab);
             newTile.transform.position = MatrixPositionToRealPosition(cell.matrixPosition);
+            newTile.transform.parent = levelObjects.transform.GetChild(0);
             newTile.GetComponent<Item>().negativeColor = cell.negativeColor;
             levelTileMatrix[cell.matrixPosition.row, cell.matrixPosition.column] = newTile;
             if (cell.hasSource)
@@ -129,6 +130,7 @@ public class LevelCreationManager : MonoBehaviour
                     MatrixPositionToRealPosition(cell.matrixPosition).x,
                     MatrixPositionToRealPosition(cell.matrixPosition).y, -1
                 );
+                sourcePrefabs.transform.parent = levelObjects.transform.GetChild(1);
               
                 sourcePrefabs.GetComponent<SourceButton>().myButtonInfo = cell.buttonInfo;
 
@@ -142,6 +144,7 @@ public class LevelCreationManager : MonoBehaviour
                     MatrixPositionToRealPosition(cell.matrixPosition).x,
                     MatrixPositionToRealPosition(cell.matrixPosition).y, -1
                 );
+                targetPrefabs.transform.parent = levelObjects.transform.GetChild(2);
                 TimerInfo timerInfo = cell.timerInfo;
                 targetPrefabs.GetComponent<Timer>().index = timerInfo.index;
                 targetPrefabs.GetComponent<Timer>().maxTime = timerInfo.maxTime;
@@ -157,6 +160,7 @@ public class LevelCreationManager : MonoBehaviour
                     MatrixPositionToRealPosition(cell.matrixPosition).x,
                     MatrixPositionToRealPosition(cell.matrixPosition).y, 1
                 );
+                star.transform.parent = levelObjects.transform.GetChild(3);
             }
 
             if (cell.hasGem)
@@ -178,6 +182,7 @@ public class LevelCreationManager : MonoBehaviour
                         MatrixPositionToRealPosition(cell.matrixPosition).x,
                         MatrixPositionToRealPosition(cell.matrixPosition).y, 1
                     );
+                    gem.transform.parent = levelObjects.transform.GetChild(4);
 
                     gem.GetComponent<Item>().gemIndex = diamondIndex;
                 }
@@ -285,6 +290,7 @@ public class LevelCreationManager : MonoBehaviour
                         if (left) quaternion += new Vector3(0, 0, 270);
 
                         newBump.transform.position = pos;
+                        newBump.transform.parent = levelObjects.transform.GetChild(0);
                         newBump.transform.GetChild(1).rotation = Quaternion.Euler(quaternion);
                         newBump.transform.GetChild(2).rotation = Quaternion.Euler(quaternion);
 
@@ -315,6 +321,7 @@ public class LevelCreationManager : MonoBehaviour
                             }
 
                             newTile.transform.position = pos;
+                            newTile.transform.parent = levelObjects.transform.GetChild(0);
                             levelTileMatrix[row, column] = newTile;
                             newTile.GetComponent<Item>().top = top;
                             newTile.GetComponent<Item>().right = right;
@@ -342,6 +349,7 @@ public class LevelCreationManager : MonoBehaviour
                         if (bottom && left) quaternion += new Vector3(0, 0, 270);
 
                         newCorner.transform.position = pos;
+                        newCorner.transform.parent = levelObjects.transform.GetChild(0);
                         newCorner.transform.GetChild(1).rotation = Quaternion.Euler(quaternion);
                         newCorner.transform.GetChild(2).rotation = Quaternion.Euler(quaternion);
                         levelTileMatrix[row, column] = newCorner;
@@ -368,6 +376,7 @@ public class LevelCreationManager : MonoBehaviour
                         }
 
                         newTile.transform.position = pos;
+                        newTile.transform.parent = levelObjects.transform.GetChild(0);
                         levelTileMatrix[row, column] = newTile;
                         newTile.GetComponent<Item>().top = top;
                         newTile.GetComponent<Item>().right = right;

@@ -204,6 +204,19 @@ public class Cell
 }
 
 [Serializable]
+public struct MatrixPosition
+{
+    public int row;
+    public int column;
+
+    public MatrixPosition(int row, int column)
+    {
+        this.row = row;
+        this.column = column;
+    }
+}
+
+[Serializable]
 public class TimerInfo
 {
     public float maxTime;

@@ -152,6 +152,7 @@ public class Timer : MonoBehaviour
 
         Destroy(deleteLine.lineObject);
         ListManager.Remove(index);
+        DeleteCross(index);
 
         bool found = false;
         foreach (SourceButton button in GameManager.buttonList)
@@ -224,6 +225,17 @@ public class Timer : MonoBehaviour
     }
     public void LabelState(int index, bool state)
     {
+        foreach (Timer timer in GameManager.timerList)
+        {
+            if (timer.index == index)
+            {
+                timer.timeLabel.SetActive(state);
+                if (state)
+                {
+                    timer.clock.GetComponent<SelfAnimation>().StartClock(timer.maxTime);
+                }
+            }
+        }
     }
 
     void ChangeColorAndCollider(int index, bool state)

@@ -14,6 +14,12 @@ public class LevelTutorialData
     public int level;
 }
 
+[System.Serializable]
+public class DrawLinePositionList
+{
+    public List<Vector3> list = new List<Vector3>();
+}
+
 public class TutorialManager : MonoBehaviour
 {
     public int level;

@@ -195,7 +195,7 @@ public class UIControl : MonoBehaviour
     }
     public void RestorePurchase() 
     {
-        Debug.Log("Restore purchase is activated. - DEBUG WILL BE REMOVED -");
+        IAPManager.manager.RestorePurchases();
     }
     /// <summary>
     /// Unlike OpenStorePopUp, canBeShrinked stays false here, so an expanded main menu is left as
@@ -377,6 +377,7 @@ public class UIControl : MonoBehaviour
         {
             UpdateBuffAmounts();
             LevelManager.timeZero = false;
+            ArrowAndLabelState(true);
             GetComponent<GameManager>().DeactivateAnim();
 
             // The swap back is delayed by 0.2 s, so the exit button is still active when the check

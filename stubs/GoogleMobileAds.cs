@@ -1,0 +1,123 @@
+// Stand-in for the Google Mobile Ads plugin (GoogleMobileAds.Api): a rewarded video and an interstitial that are
+// loaded as soon as LoadAd is called and, when shown, log it and unload. A shown rewarded video pays its reward
+// through OnAdRewarded; a handler on a destroyed behaviour (an earlier scene) is dropped rather than called.
+using System;
+using UnityEngine;
+
+namespace GoogleMobileAds.Api
+{
+    public class AdRequest
+    {
+        private AdRequest()
+        {
+        }
+
+        public class Builder
+        {
+            public AdRequest Build()
+            {
+                return new AdRequest();
+            }
+        }
+    }
+
+    public class Reward : EventArgs
+    {
+        public string Type;
+        public double Amount;
+    }
+
+    public class RewardBasedVideoAd
+    {
+        private static RewardBasedVideoAd instance;
+        private bool loaded;
+
+        private RewardBasedVideoAd()
+        {
+        }
+
+        public static RewardBasedVideoAd Instance
+        {
+            get
+            {
+                if (instance == null)
+                    instance = new RewardBasedVideoAd();
+                return instance;
+            }
+        }
+
+        public event EventHandler<Reward> OnAdRewarded;
+
+        public void LoadAd(AdRequest request, string adUnitId)
+        {
+            loaded = true;
+            Debug.Log("Rewarded video ad loaded: " + adUnitId);
+        }
+
+        public bool IsLoaded()
+        {
+            return loaded;
+        }
+
+        public void Show()
+        {
+            if (!loaded)
+            {
+                Debug.Log("Rewarded video ad not loaded");
+                return;
+            }
+            loaded = false;
+            Debug.Log("Rewarded video ad shown");
+            if (OnAdRewarded == null)
+                return;
+            var reward = new Reward { Type = "Reward", Amount = 1 };
+            foreach (EventHandler<Reward> handler in OnAdRewarded.GetInvocationList())
+            {
+                var owner = handler.Target as UnityEngine.Object;
+                if (!ReferenceEquals(owner, null) && owner == null)
+                    OnAdRewarded -= handler;
+                else
+                    handler(this, reward);
+            }
+        }
+    }
+
+    public class InterstitialAd
+    {
+        private readonly string adUnitId;
+        private bool loaded;
+
+        public InterstitialAd(string adUnitId)
+        {
+            this.adUnitId = adUnitId;
+        }
+
+        public void LoadAd(AdRequest request)
+        {
+            loaded = true;
+            Debug.Log("Interstitial ad loaded: " + adUnitId);
+        }
+
+        public bool IsLoaded()
+        {
+            return loaded;
+        }
+
+        public void Show()
+        {
+            if (!loaded)
+            {
+                Debug.Log("Interstitial ad not loaded");
+                return;
+            }
+            loaded = false;
+            Debug.Log("Interstitial ad shown");
+        }
+
+        public void Destroy()
+        {
+            loaded = false;
+            Debug.Log("Interstitial ad destroyed");
+        }
+    }
+}
