@@ -25,9 +25,9 @@ public class ColliderGrid : MonoBehaviour
 
         if (gridObj != null && !gridIsReady)
         {
-            foreach (Transform col in allColliders.transform)
+            for (int i = allColliders.transform.childCount - 1; i >= 0; i--)
             {
-                DestroyImmediate(col.gameObject);
+                DestroyImmediate(allColliders.transform.GetChild(i).gameObject);
             }
             for (int i = 0; i < rows; i++)
             {

@@ -1,6 +1,6 @@
 // Stand-in for the Google Mobile Ads plugin (GoogleMobileAds.Api): a rewarded video and an interstitial that are
 // loaded as soon as LoadAd is called and, when shown, log it and unload. A shown rewarded video pays its reward
-// through OnAdRewarded; a handler on a destroyed behaviour (an earlier scene) is dropped rather than called.
+// through OnAdRewarded.
 using System;
 using UnityEngine;
 
@@ -68,17 +68,7 @@ namespace GoogleMobileAds.Api
             }
             loaded = false;
             Debug.Log("Rewarded video ad shown");
-            if (OnAdRewarded == null)
-                return;
-            var reward = new Reward { Type = "Reward", Amount = 1 };
-            foreach (EventHandler<Reward> handler in OnAdRewarded.GetInvocationList())
-            {
-                var owner = handler.Target as UnityEngine.Object;
-                if (!ReferenceEquals(owner, null) && owner == null)
-                    OnAdRewarded -= handler;
-                else
-                    handler(this, reward);
-            }
+            OnAdRewarded?.Invoke(this, new Reward { Type = "Reward", Amount = 1 });
         }
     }
 
@@ -112,12 +102,6 @@ namespace GoogleMobileAds.Api
             }
             loaded = false;
             Debug.Log("Interstitial ad shown");
-        }
-
-        public void Destroy()
-        {
-            loaded = false;
-            Debug.Log("Interstitial ad destroyed");
         }
     }
 }

@@ -25,6 +25,17 @@ public abstract class SceneTest : IDisposable
         Program.Frames(10);
     }
 
+    // A second start of the program, as `--prefs FILE` begins it: fresh engine and game statics, the saved progress
+    // read from FILE, the scene built and its first frames run.
+    protected void Restart(string prefsFile)
+    {
+        Host.Reset();
+        ResetGameStatics();
+        PlayerPrefs.FilePath = prefsFile;
+        Scene.Build();
+        Program.Frames(10);
+    }
+
     // Runs the start's commands, one a line, and returns what `show` prints after them.
     protected string Play(params string[] commands)
     {
@@ -44,6 +55,9 @@ public abstract class SceneTest : IDisposable
     {
         if (initialStatics == null)
             initialStatics = ReadInitialStatics();
+        // The ad plugin's video is one per process too.
+        typeof(GoogleMobileAds.Api.RewardBasedVideoAd).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static)
+            .SetValue(null, null);
         foreach (var (field, initial) in initialStatics)
         {
             object value;
