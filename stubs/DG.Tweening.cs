@@ -87,7 +87,7 @@ namespace DG.Tweening
             var start = Vector3.zero;
             return TweenRunner.Add(target, duration,
                 () => start = target.localScale,
-                t => target.localScale = Lerp(start, endValue, OutQuad(t)));
+                t => target.localScale = Vector3.Lerp(start, endValue, OutQuad(t)));
         }
 
         public static Tweener DOColor(this SpriteRenderer target, Color endValue, float duration)
@@ -95,12 +95,7 @@ namespace DG.Tweening
             var start = Color.white;
             return TweenRunner.Add(target, duration,
                 () => start = target.color,
-                t =>
-                {
-                    var e = OutQuad(t);
-                    target.color = new Color(start.r + (endValue.r - start.r) * e, start.g + (endValue.g - start.g) * e,
-                        start.b + (endValue.b - start.b) * e, start.a + (endValue.a - start.a) * e);
-                });
+                t => target.color = Color.Lerp(start, endValue, OutQuad(t)));
         }
 
         public static Tweener DOPunchPosition(this Transform target, Vector3 punch, float duration, int vibrato = 10,
@@ -111,7 +106,7 @@ namespace DG.Tweening
                 var wave = (float) Math.Sin(Math.PI * vibrato * t);
                 if (wave < 0)
                     wave *= elasticity;
-                return Lerp(Vector3.zero, punch, wave * (1 - t));
+                return punch * (wave * (1 - t));
             });
         }
 
@@ -139,11 +134,9 @@ namespace DG.Tweening
             {
                 var next = t >= 1f ? Vector3.zero : offset(t);
                 var p = target.localPosition;
-                if (p.x != written.x || p.y != written.y || p.z != written.z)
-                    origin = new Vector3(p.x - last.x, p.y - last.y, p.z - last.z);
-                written = next.x == 0 && next.y == 0 && next.z == 0
-                    ? origin
-                    : new Vector3(origin.x + next.x, origin.y + next.y, origin.z + next.z);
+                if (!p.Equals(written))
+                    origin = p - last;
+                written = next.Equals(Vector3.zero) ? origin : origin + next;
                 target.localPosition = written;
                 last = next;
             });
@@ -152,11 +145,6 @@ namespace DG.Tweening
         private static float OutQuad(float t)
         {
             return t * (2 - t);
-        }
-
-        private static Vector3 Lerp(Vector3 a, Vector3 b, float t)
-        {
-            return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
     }
 }

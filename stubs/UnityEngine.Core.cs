@@ -133,8 +133,6 @@ namespace UnityEngine
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             Host.objects.Where(o => o.inScene && o.activeInHierarchy && o.tag == tag).ToArray();
 
-        public static GameObject Find(string name) =>
-            Host.objects.FirstOrDefault(o => o.inScene && o.activeInHierarchy && o.name == name);
     }
 
     public class Component : Object
@@ -357,14 +355,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1080;
-        public static int height { get; private set; } = 1920;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
+        public static int width => 1080;
+        public static int height => 1920;
     }
 
     public static class Debug

@@ -136,7 +136,6 @@ namespace UnityEngine
         public static float Abs(float f) => Math.Abs(f);
         public static int Abs(int i) => Math.Abs(i);
         public static float Clamp01(float f) => f < 0 ? 0 : f > 1 ? 1 : f;
-        public static float Sin(float f) => (float)Math.Sin(f);
     }
 
     [Serializable]
@@ -150,7 +149,6 @@ namespace UnityEngine
         public static Color black => new Color(0, 0, 0, 1);
         public static Color white => new Color(1, 1, 1, 1);
         public static Color blue => new Color(0, 0, 1, 1);
-        public static Color clear => new Color(0, 0, 0, 0);
 
         public static Color Lerp(Color a, Color b, float t)
         {
