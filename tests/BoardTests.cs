@@ -54,10 +54,10 @@ public class DrawingJob : SceneTest
         Assert.Contains("source 2 Red at (0,-1), complete", screen);
 
         // Level 2's tutorial: only the hand's road (the blue one first) can be drawn.
-        screen = Play("tap LevelNo", "wait 1", "stage 2", "wait 2", "drag 0,-1 0,0 0,1");
-        Assert.Contains("hand: draws (-1,0) (0,0) (1,0)", screen);
+        screen = Play("tap LevelNo", "wait 1", "stage 2", "wait 2", "drag 0,-2 0,-1 0,0");
+        Assert.Contains("hand: draws (-1,-1) (0,-1) (1,-1)", screen);
         Assert.Contains("roads: none", screen);
-        Assert.Contains("road 1 Blue: (-1,0) (0,0) (1,0)", Play("drag -1,0 0,0 1,0"));
+        Assert.Contains("road 1 Blue: (-1,-1) (0,-1) (1,-1)", Play("drag -1,-1 0,-1 1,-1"));
     }
 }
 

@@ -88,7 +88,7 @@ public class LevelPopUpTests : SceneTest
         Assert.Contains("roads: none", screen);
 
         // The tunnel lesson runs: they refuse again.
-        screen = Play("drag -1,0 0,0 1,0", "drag 0,-1 0,0 0,1", "wait 1", "tap Gem", "tap Pause", "tap Reset",
+        screen = Play("drag -1,-1 0,-1 1,-1", "drag 0,-2 0,-1 0,0", "wait 1", "tap Gem", "tap Pause", "tap Reset",
             "wait 0.5");
         Assert.Contains("pop-up: none", screen);
         Assert.Contains("road 2 Red", screen);
@@ -116,14 +116,15 @@ public class LevelTutorialTests : SceneTest
         Assert.Contains("hand: draws (0,-1) (0,0) (0,1) (0,2)", screen);
 
         screen = Play("tap LevelNo", "wait 2", "stage 2", "wait 2");
-        Assert.Contains("hand: draws (-1,0) (0,0) (1,0)", screen);
+        Assert.Contains("hand: draws (-1,-1) (0,-1) (1,-1)", screen);
         Assert.DoesNotContain("Tunnel", Shown.Line(screen, "buttons:"));
-        screen = Play("drag -1,0 0,0 1,0", "drag 0,-1 0,0 0,1", "wait 1");
+        screen = Play("drag -1,-1 0,-1 1,-1", "drag 0,-2 0,-1 0,0", "wait 1");
         Assert.Contains("tutorial: \"Crossing roads make a crossroad: build a tunnel there\"", screen);
         Assert.Contains("Tunnel", Shown.Line(screen, "buttons:"));
         Assert.True(Scene.Tutorial.tunel);
-        screen = Play("tap Tunnel", "wait 0.5", "touch 0,0", "wait 0.2");
-        Assert.Contains("tunnels: (0,0)", screen);
+        Assert.Contains("hand: clicks at (0,-1)", Play("tap Tunnel", "wait 0.5"));   // on the crossroad
+        screen = Play("touch 0,-1", "wait 0.2");
+        Assert.Contains("tunnels: (0,-1)", screen);
         Assert.False(Scene.Tutorial.tunel);
     }
 
