@@ -190,7 +190,7 @@ public static class Program
     // ------------------------------------------------------------------------------------------------------------
     // The finger (points in world units of the board)
 
-    static Vector3 Point(string text)
+    public static Vector3 Point(string text)
     {
         string[] xy = text.Split(',');
         if (xy.Length != 2)
@@ -212,17 +212,22 @@ public static class Program
         Frames(FramesPerInput);
         for (int i = 1; i < points.Count; i++)
         {
-            Vector3 from = points[i - 1], to = points[i];
-            int steps = Math.Max(1, (int)Math.Ceiling(Vector3.Distance(from, to) / DragStep));
-            for (int s = 1; s <= steps; s++)
-            {
-                Host.SetMouse(ToScreen(Vector3.Lerp(from, to, (float)s / steps)), true);
-                Frames(FramesPerStep);
-            }
+            MoveFinger(points[i - 1], points[i]);
             Frames(FramesPerStep);
         }
         Host.SetMouse(ToScreen(points[points.Count - 1]), false);
         Frames(FramesPerInput);
+    }
+
+    /// <summary>The finger, held down, goes from one point to the next in steps of at most DragStep.</summary>
+    public static void MoveFinger(Vector3 from, Vector3 to)
+    {
+        int steps = Math.Max(1, (int)Math.Ceiling(Vector3.Distance(from, to) / DragStep));
+        for (int s = 1; s <= steps; s++)
+        {
+            Host.SetMouse(ToScreen(Vector3.Lerp(from, to, (float)s / steps)), true);
+            Frames(FramesPerStep);
+        }
     }
 
     public static void TouchAt(Vector3 point)
@@ -382,11 +387,7 @@ public static class Program
         return list;
     }
 
-    static string Positions(IEnumerable<GameObject> objects)
-    {
-        var list = objects.Select(g => Pos(g.transform.position)).ToList();
-        return list.Count == 0 ? "none" : string.Join(" ", list);
-    }
+    static string Positions(IEnumerable<GameObject> objects) => Positions(objects.Select(g => g.transform.position));
 
     static string Positions(IEnumerable<Vector3> points)
     {

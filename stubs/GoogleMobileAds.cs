@@ -30,7 +30,7 @@ namespace GoogleMobileAds.Api
     public class RewardBasedVideoAd
     {
         private static RewardBasedVideoAd instance;
-        private bool loaded;
+        private readonly AdSlot slot = new AdSlot("Rewarded video");
 
         private RewardBasedVideoAd()
         {
@@ -50,32 +50,25 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
-            loaded = true;
-            Debug.Log("Rewarded video ad loaded: " + adUnitId);
+            slot.Load(adUnitId);
         }
 
         public bool IsLoaded()
         {
-            return loaded;
+            return slot.loaded;
         }
 
         public void Show()
         {
-            if (!loaded)
-            {
-                Debug.Log("Rewarded video ad not loaded");
-                return;
-            }
-            loaded = false;
-            Debug.Log("Rewarded video ad shown");
-            OnAdRewarded?.Invoke(this, new Reward { Type = "Reward", Amount = 1 });
+            if (slot.Show())
+                OnAdRewarded?.Invoke(this, new Reward { Type = "Reward", Amount = 1 });
         }
     }
 
     public class InterstitialAd
     {
         private readonly string adUnitId;
-        private bool loaded;
+        private readonly AdSlot slot = new AdSlot("Interstitial");
 
         public InterstitialAd(string adUnitId)
         {
@@ -84,24 +77,47 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            loaded = true;
-            Debug.Log("Interstitial ad loaded: " + adUnitId);
+            slot.Load(adUnitId);
         }
 
         public bool IsLoaded()
         {
-            return loaded;
+            return slot.loaded;
         }
 
         public void Show()
         {
+            slot.Show();
+        }
+    }
+
+    // What both ads share: loaded by a request, unloaded when shown; each step is logged.
+    internal class AdSlot
+    {
+        private readonly string kind;
+        internal bool loaded;
+
+        internal AdSlot(string kind)
+        {
+            this.kind = kind;
+        }
+
+        internal void Load(string adUnitId)
+        {
+            loaded = true;
+            Debug.Log(kind + " ad loaded: " + adUnitId);
+        }
+
+        internal bool Show()
+        {
             if (!loaded)
             {
-                Debug.Log("Interstitial ad not loaded");
-                return;
+                Debug.Log(kind + " ad not loaded");
+                return false;
             }
             loaded = false;
-            Debug.Log("Interstitial ad shown");
+            Debug.Log(kind + " ad shown");
+            return true;
         }
     }
 }

@@ -248,7 +248,6 @@ namespace UnityEngine
         }
 
         public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
-        public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
 
         public Vector3 lossyScale => parentTransform == null ? m_LocalScale : Vector3.Scale(parentTransform.lossyScale, m_LocalScale);
@@ -330,7 +329,6 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1;
         public static int frameCount { get; internal set; }
@@ -410,7 +408,7 @@ namespace UnityEngine
             invokes.Clear();
             Physics2D.pairs.Clear();
             Exceptions.Clear();
-            Time.time = Time.unscaledTime = Time.deltaTime = 0;
+            Time.time = Time.deltaTime = 0;
             Time.timeScale = 1;
             Time.frameCount = 0;
             fixedAccumulator = 0;
@@ -446,7 +444,6 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.frameCount++;
-            Time.unscaledTime += FrameTime;
             Time.deltaTime = FrameTime * Time.timeScale;
             Time.time += Time.deltaTime;
 
@@ -463,14 +460,12 @@ namespace UnityEngine
             {
                 fixedAccumulator -= Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
-                foreach (Behaviour b in SceneBehaviours())
-                    if (b.started && b.isActiveAndEnabled && !b.destroyed) Send(b, "FixedUpdate");
+                SendToRunning("FixedUpdate");
                 Physics2D.Step();
             }
             Time.deltaTime = frameDelta;
 
-            foreach (Behaviour b in SceneBehaviours())
-                if (b.started && b.isActiveAndEnabled && !b.destroyed) Send(b, "Update");
+            SendToRunning("Update");
 
             foreach (Invocation call in invokes.Where(i => i.frame < Time.frameCount && i.due <= Time.time).ToList())
             {
@@ -496,6 +491,12 @@ namespace UnityEngine
                 if (o.inScene && o.activeInHierarchy)
                     foreach (Component c in o.components.ToList())
                         if (c is Behaviour b) yield return b;
+        }
+
+        static void SendToRunning(string method)
+        {
+            foreach (Behaviour b in SceneBehaviours())
+                if (b.started && b.isActiveAndEnabled && !b.destroyed) Send(b, method);
         }
 
         internal static void Awake(Behaviour b)
@@ -543,8 +544,7 @@ namespace UnityEngine
             else if (obj is Component c && !(c is Transform))
             {
                 c.owner.components.Remove(c);
-                c.destroyed = true;
-                if (c is MonoBehaviour m) StopCoroutines(m);
+                Retire(c);
             }
         }
 
@@ -553,11 +553,13 @@ namespace UnityEngine
             foreach (Transform child in go.transform.children.ToList()) Kill(child.gameObject);
             go.destroyed = true;
             objects.Remove(go);
-            foreach (Component c in go.components)
-            {
-                c.destroyed = true;
-                if (c is MonoBehaviour m) StopCoroutines(m);
-            }
+            foreach (Component c in go.components) Retire(c);
+        }
+
+        static void Retire(Component c)
+        {
+            c.destroyed = true;
+            if (c is MonoBehaviour m) StopCoroutines(m);
         }
     }
 }

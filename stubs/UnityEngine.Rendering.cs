@@ -52,7 +52,6 @@ namespace UnityEngine
         }
 
         public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0;
         public void SetColor(string name, Color value) => colors[name] = value;
         public Color GetColor(string name) => colors.TryGetValue(name, out Color c) ? c : Color.white;
     }
@@ -123,7 +122,6 @@ namespace UnityEngine
             if (index < m_Positions.Length) m_Positions[index] = position;
             else Debug.Log("LineRenderer.SetPosition index out of bounds!");
         }
-        public Vector3 GetPosition(int index) => m_Positions[index];
 
         public void SetPositions(Vector3[] positions)
         {

@@ -22,12 +22,6 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            if (listeners != null)
-                listeners.Remove(call);
-        }
-
         public void RemoveAllListeners()
         {
             if (listeners != null)

@@ -174,27 +174,18 @@ public class BoardRuleTests : SceneTest
 
     static Vector3 V(float x, float y) => new Vector3(x, y, 0);
 
-    static string Road() => string.Join(" ", TouchManager.touch.touchGridList.Select(Program.Pos));
-
     // The finger goes (or stays) down through board points, as a drag does before it is lifted; returns the road
     // being drawn.
     static string Hold(string points)
     {
-        var list = points.Split(' ').Select(p => p.Split(','))
-            .Select(p => V(float.Parse(p[0], System.Globalization.CultureInfo.InvariantCulture),
-                float.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture))).ToList();
+        var list = points.Split(' ').Select(Program.Point).ToList();
         Vector3 from = list[0];
         foreach (Vector3 to in list)
         {
-            int steps = Math.Max(1, (int)Math.Ceiling(Vector3.Distance(from, to) / Program.DragStep));
-            for (int s = 1; s <= steps; s++)
-            {
-                Host.SetMouse(Camera.main.WorldToScreenPoint(Vector3.Lerp(from, to, (float)s / steps)), true);
-                Program.Frames(Program.FramesPerStep);
-            }
+            Program.MoveFinger(from, to);
             from = to;
         }
-        return Road();
+        return string.Join(" ", TouchManager.touch.touchGridList.Select(Program.Pos));
     }
 
     [Fact]

@@ -11,10 +11,6 @@ using static ShopText;
 static class ShopText
 {
     public static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;
-
-    // The line of `show` that starts with the given label.
-    public static string ShowLine(string screen, string label) =>
-        screen.Split('\n').FirstOrDefault(l => l.StartsWith(label + ": ")) ?? "";
 }
 
 public class ShopTests : SceneTest
@@ -114,14 +110,14 @@ public class TradeTests : SceneTest
         screen = Play("tap GetTunnel");
         Assert.Contains("gems: in level x5, stage list x5, store x5, trade x5", screen);
         Assert.Contains("buffs: tunnel x4, speed x3, tile x0", screen);
-        Assert.EndsWith("GetTunnel GetSpeed GetTile", ShowLine(screen, "not interactable"));
+        Assert.EndsWith("GetTunnel GetSpeed GetTile", Shown.Line(screen, "not interactable:"));
         Assert.Contains("FB app event buy_tunnel", log.ToString());
 
         // The store's video pays 5 gems: with exactly 10 the buy buttons are enabled again.
         screen = Play("tap CloseTrade", "wait 1", "tap Gem", "wait 1", "tap StoreAds", "tap CloseStore", "wait 1",
             "tap Road", "wait 1");
         Assert.Contains("gems: in level x10, stage list x10, store x10, trade x10", screen);
-        Assert.Contains("GetTunnel GetSpeed GetTile CloseTrade", ShowLine(screen, "buttons"));
+        Assert.Contains("GetTunnel GetSpeed GetTile CloseTrade", Shown.Line(screen, "buttons:"));
     }
 }
 
@@ -136,8 +132,8 @@ public class ReminderTests : SceneTest
         string screen = Play("pause", "wait 5");
         Assert.Equal(new[] { 1.0, 2.0, 3.0, 7.0 }, NotificationManager.scheduled.Select(n => n.Delay.TotalDays));
         Assert.Contains("pop-up: none", screen);
-        string car = ShowLine(screen, "cars");
-        Assert.Equal(car, ShowLine(Play("wait 1"), "cars"));
+        string car = Shown.Line(screen, "cars:");
+        Assert.Equal(car, Shown.Line(Play("wait 1"), "cars:"));
 
         screen = Play("resume", "wait 5");
         Assert.Empty(NotificationManager.scheduled);

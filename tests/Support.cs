@@ -17,21 +17,18 @@ public abstract class SceneTest : IDisposable
     protected SceneTest(params (string key, int value)[] prefs)
     {
         Console.SetOut(log);
-        Host.Reset();
-        ResetGameStatics();
-        foreach (var (key, value) in prefs ?? new (string, int)[0])
-            PlayerPrefs.SetInt(key, value);
-        Scene.Build();
-        Program.Frames(10);
+        Restart(null, prefs ?? new (string, int)[0]);
     }
 
     // A second start of the program, as `--prefs FILE` begins it: fresh engine and game statics, the saved progress
-    // read from FILE, the scene built and its first frames run.
-    protected void Restart(string prefsFile)
+    // read from FILE (then the given prefs set), the scene built and its first frames run.
+    protected void Restart(string prefsFile, params (string key, int value)[] prefs)
     {
         Host.Reset();
         ResetGameStatics();
         PlayerPrefs.FilePath = prefsFile;
+        foreach (var (key, value) in prefs)
+            PlayerPrefs.SetInt(key, value);
         Scene.Build();
         Program.Frames(10);
     }
