@@ -124,6 +124,7 @@ public class ListManager
                 managerObject.GetComponent<UIControl>().SetGem(-1);
                 managerObject.GetComponent<UIControl>().CalculateGem(-1);
             }
+            myLine.collectedGems.Clear();
         }
     }
 

@@ -32,6 +32,7 @@ public class ProgressBar : MonoBehaviour
         if (tCount == 0)
         {
             Debug.Log("Timer list is empty!");
+            return;
         }
 
         pieces = new GameObject[tCount];

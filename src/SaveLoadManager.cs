@@ -66,6 +66,8 @@ public class SaveLoadManager : MonoBehaviour
                 bool addToList = true;
                 Cell myCell = new Cell();
                 myCell.filled = true;
+                myCell.sourceIndex = -1;
+                myCell.targetIndex = -1;
 
                 var matrix = RealPositionToMatrixPosition(levelObjects.transform.GetChild(j).GetChild(i).gameObject);
 
@@ -81,9 +83,6 @@ public class SaveLoadManager : MonoBehaviour
                         break;
                     }
                 }
-
-                myCell.sourceIndex = -1;
-                myCell.targetIndex = -1;
 
                 switch (levelObjects.transform.GetChild(j).GetChild(i).GetComponent<Item>().itemType)
                 {

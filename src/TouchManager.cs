@@ -525,6 +525,10 @@ public class TouchManager : MonoBehaviour
                     }
 
                 }
+                else
+                {
+                    yield return null;
+                }
 
             }
         }

@@ -108,7 +108,8 @@ public class TutorialManager : MonoBehaviour
                 case TutorialAction.UseTileBuff:
                     UseTileBuff();
                     break;
-                case TutorialAction.DestroyLine:                    
+                case TutorialAction.DestroyLine:
+                    DestroyLine();
                     break;
                 case TutorialAction.Description:
                     Description();

@@ -159,12 +159,18 @@ public class DeleteRoadJob : SceneTest
         Assert.Contains("roads: none", screen);
         Assert.Contains("source 1 Blue at (-1,0)\n", screen);
 
+        // The red car took the gem: deleting the blue road puts it back once, deleting the red one takes no more.
+        Play("drag -1,0 0,0 1,0", "drag 0,-1 1,-1 2,-1 2,0 2,1 1,1 0,1", "wait 2.3", "doubletap 0,0");
+        Assert.Contains("gems on board: (2,1)", Play("doubletap 1,-1"));
+        Assert.DoesNotContain("Number of gems is wrong", log.ToString());
+
         // Every car arrived, the pop-up is not up yet.
         screen = Play("drag -1,0 0,0 1,0", "drag 0,-1 1,-1 2,-1 2,0 2,1 1,1 0,1", "wait 3.1");
         Assert.Equal(2, Regex.Matches(screen, "arrived").Count);
         Assert.Contains("pop-up: none", screen);
         Assert.Contains("road 1 Blue", Play("doubletap 0,0"));
-        Assert.Contains("line_delete: level=3, count=1", log.ToString());
+        Assert.Contains("line_delete: level=3, count=3", log.ToString());
+        Assert.Contains("collected: \"x1 COLLECTED\"", Play("wait 2"));
     }
 }
 

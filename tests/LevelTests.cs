@@ -183,11 +183,15 @@ public class LevelEditorTests : SceneTest
     {
         string resources = Path.Combine(Application.dataPath, "Resources");
         string level7 = Path.Combine(resources, "level7.txt"), level33 = Path.Combine(resources, "level33.txt");
+        string level8 = Path.Combine(resources, "level8.txt");
         try
         {
             string board = Board(Play("tap Play", "wait 2"));
             Play("type LevelInput 7", "tap Save");
             Assert.Contains("\"level\": 7", File.ReadAllText(level7));
+            // The child that each source moved into its group leaves the source's index in the cell.
+            Assert.All(JsonUtility.FromJson<LevelData>(File.ReadAllText(level7)).cellList.Where(c => c.hasSource),
+                c => Assert.Equal(GameManager.buttonList[0].GetComponent<Item>().sourceIndex, c.sourceIndex));
             string screen = Play("tap Load", "wait 2");
             Assert.Contains("level: #7", screen);
             Assert.Equal(board, Board(screen));
@@ -201,6 +205,10 @@ public class LevelEditorTests : SceneTest
             Assert.Empty(Scene.LevelCreation.buttons);
             Assert.Empty(Scene.LevelCreation.targets);
 
+            // A board with no target yet loads without a progress bar.
+            File.WriteAllText(level8, "{\"cellList\": [{\"matrixPosition\": {\"row\": 4, \"column\": 6}}]}");
+            Assert.Contains("board: 1 tiles (0,0)", Play("type LevelInput 8", "tap Load", "wait 2"));
+
             // Q replays the hand of the level's tutorial.
             screen = Play("tap LevelNo", "wait 2", "stage 1", "wait 2", "drag 0,-1 0,0 0,1");
             Assert.DoesNotContain("hand: draws", screen);
@@ -210,6 +218,7 @@ public class LevelEditorTests : SceneTest
         {
             File.Delete(level7);
             File.Delete(level33);
+            File.Delete(level8);
         }
     }
 }
