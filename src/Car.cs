@@ -41,13 +41,8 @@ public class Car : MonoBehaviour
 
     bool CheckNextTargetReach()
     {
-        bool temp = false;
-        if (Vector2.Distance(transform.position, myLine.line[nextPositionIndex]) <
-            carSpeed * Time.fixedDeltaTime * GameManager.manager.timerCarScale / 2)
-        {
-            temp = true;
-        }                    
-        return temp;
+        return Vector2.Distance(transform.position, myLine.line[nextPositionIndex]) <
+            carSpeed * Time.fixedDeltaTime * GameManager.manager.timerCarScale / 2;
     }
 
     void TargetController()

@@ -93,13 +93,8 @@ public class HandMove : MonoBehaviour
 
     bool CheckNextTargetReach()
     {
-        bool temp = false;
-        if (Vector2.Distance(transform.position, moveList[step]) <
-            speed * Time.deltaTime / 2)
-        {
-            temp = true;
-        }
-        return temp;
+        return Vector2.Distance(transform.position, moveList[step]) <
+            speed * Time.deltaTime / 2;
     }
 
     public void LineCreateAndMove()

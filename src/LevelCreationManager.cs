@@ -97,8 +97,7 @@ public class LevelCreationManager : MonoBehaviour
     {
         GameManager.ResetLists();
 
-        DataSave.LevelSaveData data = new DataSave.LevelSaveData();
-        data = DataSave.JsonLoad(LevelManager.manager.currentLevel);
+        DataSave.LevelSaveData data = DataSave.JsonLoad(LevelManager.manager.currentLevel);
 
         outerObjects.Clear();
         int diamondIndex = 0;

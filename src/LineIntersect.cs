@@ -23,7 +23,6 @@ public class LineIntersect
 
     private static float CrossProduct(Vector2 P1, Vector2 P2, Vector2 P3, Vector2 P4)
     {
-        float cp = 0;
         Vector2 vector_1 = new Vector2(P4.x - P1.x, P4.y - P1.y);
         Vector2 vectorC = new Vector2(P2.x - P1.x, P2.y - P1.y);
 
@@ -33,9 +32,7 @@ public class LineIntersect
 
         float cp2 = vector_2.x * vectorC.y - vector_2.y * vectorC.x;
 
-        cp = cp1 * cp2;
-
-        return cp;
+        return cp1 * cp2;
     }
 
 }

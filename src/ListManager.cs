@@ -83,9 +83,7 @@ public class ListManager
             }
         }
 
-        Line temporaryLine = new Line();
-
-        return temporaryLine;
+        return new Line();
     }
 
     public static void StarAndGemReset()

@@ -40,11 +40,11 @@ public class ProgressBar : MonoBehaviour
         //Create left piece first. Create middle pieces after according to list count. Careful with one-ball bar.
         if (tCount > 1)
         {
-            pieces[0] = Instantiate(leftPiece) as GameObject;
+            pieces[0] = Instantiate(leftPiece);
         }
         else
         {
-            pieces[0] = Instantiate(onePiece) as GameObject;
+            pieces[0] = Instantiate(onePiece);
         }
 
         leftPos = new Vector2(leftPos.x + 0.5f, leftPos.y - 0.5f);
@@ -64,11 +64,11 @@ public class ProgressBar : MonoBehaviour
                 
             if (i != (tCount - 1) && tCount != 2)
             {
-                pieces[i] = Instantiate(middlePiece) as GameObject;
+                pieces[i] = Instantiate(middlePiece);
             }
             else
             {
-                pieces[tCount - 1] = Instantiate(rightPiece) as GameObject;
+                pieces[tCount - 1] = Instantiate(rightPiece);
             }
 
 

@@ -138,16 +138,14 @@ public class SaveLoadManager : MonoBehaviour
     {
         LevelCreationManager.levelCreationManager.ClearAll();
         var file = Resources.Load("level" + level) as TextAsset;
-        var loadData = file.ToString();
-        LevelData loadedData = JsonUtility.FromJson<LevelData>(loadData);
-        var list = loadedData.cellList;
+        LevelData loadedData = JsonUtility.FromJson<LevelData>(file.ToString());
         foreach (LineVector line in loadedData.obsLine)
         {
             obsLine.Add(line.vector);
         }
 
 
-        return list;
+        return loadedData.cellList;
     }
 
     private MatrixPosition RealPositionToMatrixPosition(GameObject gameObject)
@@ -169,8 +167,8 @@ public class SaveLoadManager : MonoBehaviour
                 for (int j = 0; j < go.transform.childCount; j++)
                 {
                     Vector2[] line = new Vector2[2];
-                    line[0] = (Vector2)go.transform.GetChild(i).position;
-                    line[1] = (Vector2)go.transform.GetChild(j).position;
+                    line[0] = go.transform.GetChild(i).position;
+                    line[1] = go.transform.GetChild(j).position;
                     obsLine.Add(line);
                 }
             }

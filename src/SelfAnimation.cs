@@ -221,8 +221,6 @@ public class SelfAnimation : MonoBehaviour
 
         while (true)
         {
-            var amount = expandAmount * Time.deltaTime;
-
             var scale = GetComponent<RectTransform>().localScale;
 
             if (expandIt)
@@ -269,8 +267,6 @@ public class SelfAnimation : MonoBehaviour
 
         while (true)
         {
-            var amount = expandAmount * Time.deltaTime;
-
             var scale = transform.localScale;
 
             if (expandIt)
@@ -338,7 +334,7 @@ public class SelfAnimation : MonoBehaviour
             {
                 for (int i = 0; i < tickNumber; i++)
                 {
-                    GameObject tick = Instantiate(this.gameObject) as GameObject;
+                    GameObject tick = Instantiate(this.gameObject);
                     tick.transform.SetParent(gameObject.transform.parent.transform);
                     tick.transform.position = gameObject.transform.position;
                     tick.transform.localScale = gameObject.transform.localScale;

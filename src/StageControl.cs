@@ -52,7 +52,7 @@ public class StageControl : MonoBehaviour
             {
                 if (levelCount < maxLevel)
                 {
-                    var clone = Instantiate(stageButton) as GameObject;
+                    var clone = Instantiate(stageButton);
                     clone.transform.SetParent(stageButton.transform.parent);
 
                     clone.GetComponent<RectTransform>().anchoredPosition = new Vector3(stageBtnX + 288 * j, stageBtnY - 288 * i, 1f);

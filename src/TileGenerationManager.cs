@@ -17,8 +17,7 @@ public class TileGenerationManager : MonoBehaviour
     {
         if (LevelManager.manager.currentLevel == LevelManager.manager.tile)
         {
-            GameObject availableTile;
-            availableTile = Instantiate(availableTilePrefab);
+            GameObject availableTile = Instantiate(availableTilePrefab);
             availableTile.transform.position = MatrixPositionToRealPosition(new MatrixPosition(4, 5));
             availableTileList.Add(availableTile);
         }
@@ -51,8 +50,7 @@ public class TileGenerationManager : MonoBehaviour
 
                         if (edgeCount > 0)
                         {
-                            GameObject availableTile;
-                            availableTile = Instantiate(availableTilePrefab);
+                            GameObject availableTile = Instantiate(availableTilePrefab);
                             availableTile.transform.position = MatrixPositionToRealPosition(new MatrixPosition(i, j));
                             if(availableTile.transform.position.y > LevelCreationManager.outerObjects[0] - 1 || availableTile.transform.position.x > LevelCreationManager.outerObjects[1] + 1 || availableTile.transform.position.y < LevelCreationManager.outerObjects[2] - 1 || availableTile.transform.position.x < LevelCreationManager.outerObjects[3] - 1)
                             {
@@ -80,8 +78,7 @@ public class TileGenerationManager : MonoBehaviour
     public void PutTile(int row, int column)
     {
         ClearAllTiles();
-        GameObject tile;
-        tile = Instantiate(tilePrefab);
+        GameObject tile = Instantiate(tilePrefab);
         tile.transform.position = MatrixPositionToRealPosition(new MatrixPosition(row, column));
         if(tile.transform.position.y > LevelCreationManager.outerObjects[0] - 2)
         {

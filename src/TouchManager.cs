@@ -206,8 +206,7 @@ public class TouchManager : MonoBehaviour
                             speedList.Add(tempPos);
                             ListManager.SpeedUpButtonsLines(hit.collider.gameObject);
                             speedUp.transform.SetParent(hit.transform);
-                            GameObject tb = hit.transform.gameObject;
-                            tb.GetComponent<SourceButton>().hasSpeeder = true;
+                            hit.transform.GetComponent<SourceButton>().hasSpeeder = true;
 
                             GetComponent<GameManager>().DeactivateAnim();
                             AnalyticsManager.LogUse_speedEvent(LevelManager.manager.currentLevel, i);

@@ -311,8 +311,7 @@ public class TutorialManager : MonoBehaviour
         if (file != null)
         {          
             string jsonText = file.ToString();
-            LevelTutorialData levelTutorialData;
-            levelTutorialData = JsonUtility.FromJson<LevelTutorialData>(jsonText);
+            LevelTutorialData levelTutorialData = JsonUtility.FromJson<LevelTutorialData>(jsonText);
 
             descriptionList = levelTutorialData.descriptionList;
             actionList = levelTutorialData.actionList;

@@ -159,8 +159,6 @@ public class UIAnimation : MonoBehaviour
 
         while (true)
         {
-            var amount = expandAmount* Time.deltaTime;
-
             if (isExpanding)
             {
 
