@@ -103,21 +103,21 @@ public class Car : MonoBehaviour
 
     float CalcDistanceFrontCar()
     {
-        float temp = 0;
+        float distance = 0;
         if (CarIndex() != 0)
         {
             if (nextPositionIndex == myLine.cars[CarIndex() - 1].GetComponent<Car>().nextPositionIndex)
             {
-                temp = Vector2.Distance(transform.position, myLine.cars[CarIndex() - 1].transform.position);
+                distance = Vector2.Distance(transform.position, myLine.cars[CarIndex() - 1].transform.position);
             }
             else
             {
-                temp = (Vector2.Distance(transform.position, myLine.line[nextPositionIndex]) +
+                distance = (Vector2.Distance(transform.position, myLine.line[nextPositionIndex]) +
                        Vector2.Distance(myLine.cars[CarIndex() - 1].transform.position, myLine.line[nextPositionIndex]));
             }
 
         }
-        return temp;
+        return distance;
     }
     void OnTriggerEnter2D(Collider2D collider)
     {

@@ -299,9 +299,9 @@ public class GameManager : MonoBehaviour
         neon.GetComponent<LineRenderer>().SetPositions(line.line.ToArray());
         neon.GetComponent<LineRenderer>().startWidth = 0.52f;
         neon.GetComponent<LineRenderer>().endWidth = 0.52f;
-        Color32 temp = neon.GetComponent<LineRenderer>().startColor;
-        neon.GetComponent<LineRenderer>().startColor = new Color32(temp.r,temp.g,temp.b,170);
-        neon.GetComponent<LineRenderer>().endColor = new Color32(temp.r,temp.g,temp.b,170);
+        Color32 startColor = neon.GetComponent<LineRenderer>().startColor;
+        neon.GetComponent<LineRenderer>().startColor = new Color32(startColor.r,startColor.g,startColor.b,170);
+        neon.GetComponent<LineRenderer>().endColor = new Color32(startColor.r,startColor.g,startColor.b,170);
         neon.GetComponent<LineRenderer>().sortingOrder = 2;
         tempLineList.Add(neon);
     }

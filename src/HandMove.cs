@@ -12,7 +12,7 @@ public class HandMove : MonoBehaviour
 
     bool firstStep;
     int step;
-    Vector3 lastLast;
+    Vector3 lastPosition;
 
 
     void Start()
@@ -33,7 +33,7 @@ public class HandMove : MonoBehaviour
         ClearList();
         transform.GetChild(0).gameObject.SetActive(true);
         transform.GetChild(0).GetComponent<Animator>().SetBool("DoubleClick", true);
-        transform.position = lastLast;
+        transform.position = lastPosition;
     }
     public void StartBuff()
     {
@@ -138,7 +138,7 @@ public class HandMove : MonoBehaviour
         }
         transform.position = moveList[0];
 
-        lastLast = moveList.Last();
+        lastPosition = moveList.Last();
     }
 
     public void ClearList()

@@ -124,32 +124,32 @@ public class LevelCreationManager : MonoBehaviour
             levelTileMatrix[cell.matrixPosition.row, cell.matrixPosition.column] = newTile;
             if (cell.hasSource)
             {
-                GameObject sourcePrefabs = Instantiate(sourcePrefab);
-                sourcePrefabs.transform.position = new Vector3(
+                GameObject source = Instantiate(sourcePrefab);
+                source.transform.position = new Vector3(
                     MatrixPositionToRealPosition(cell.matrixPosition).x,
                     MatrixPositionToRealPosition(cell.matrixPosition).y, -1
                 );
-                sourcePrefabs.transform.parent = levelObjects.transform.GetChild(1);
+                source.transform.parent = levelObjects.transform.GetChild(1);
               
-                sourcePrefabs.GetComponent<SourceButton>().myButtonInfo = cell.buttonInfo;
+                source.GetComponent<SourceButton>().myButtonInfo = cell.buttonInfo;
 
-                buttons.Add((Vector2)sourcePrefabs.transform.position);
+                buttons.Add((Vector2)source.transform.position);
             }
 
             if (cell.hasTarget)
             {
-                GameObject targetPrefabs = Instantiate(targetPrefab);
-                targetPrefabs.transform.position = new Vector3(
+                GameObject target = Instantiate(targetPrefab);
+                target.transform.position = new Vector3(
                     MatrixPositionToRealPosition(cell.matrixPosition).x,
                     MatrixPositionToRealPosition(cell.matrixPosition).y, -1
                 );
-                targetPrefabs.transform.parent = levelObjects.transform.GetChild(2);
+                target.transform.parent = levelObjects.transform.GetChild(2);
                 TimerInfo timerInfo = cell.timerInfo;
-                targetPrefabs.GetComponent<Timer>().index = timerInfo.index;
-                targetPrefabs.GetComponent<Timer>().maxTime = timerInfo.maxTime;
-                targetPrefabs.GetComponent<Timer>().color = timerInfo.color;
+                target.GetComponent<Timer>().index = timerInfo.index;
+                target.GetComponent<Timer>().maxTime = timerInfo.maxTime;
+                target.GetComponent<Timer>().color = timerInfo.color;
 
-                targets.Add((Vector2)targetPrefabs.transform.position);
+                targets.Add((Vector2)target.transform.position);
             }
 
             if (cell.hasStar)
@@ -283,15 +283,15 @@ public class LevelCreationManager : MonoBehaviour
                             newBump = Instantiate(nBumpPrefab);
                         }
 
-                        Vector3 quaternion = newBump.transform.rotation.eulerAngles;
-                        if (top) quaternion += new Vector3(0, 0, 180);
-                        if (right) quaternion += new Vector3(0, 0, 90);
-                        if (left) quaternion += new Vector3(0, 0, 270);
+                        Vector3 eulerAngles = newBump.transform.rotation.eulerAngles;
+                        if (top) eulerAngles += new Vector3(0, 0, 180);
+                        if (right) eulerAngles += new Vector3(0, 0, 90);
+                        if (left) eulerAngles += new Vector3(0, 0, 270);
 
                         newBump.transform.position = pos;
                         newBump.transform.parent = levelObjects.transform.GetChild(0);
-                        newBump.transform.GetChild(1).rotation = Quaternion.Euler(quaternion);
-                        newBump.transform.GetChild(2).rotation = Quaternion.Euler(quaternion);
+                        newBump.transform.GetChild(1).rotation = Quaternion.Euler(eulerAngles);
+                        newBump.transform.GetChild(2).rotation = Quaternion.Euler(eulerAngles);
 
                         levelTileMatrix[row, column] = newBump;
                         newBump.GetComponent<Item>().top = top;
@@ -342,15 +342,15 @@ public class LevelCreationManager : MonoBehaviour
                             newCorner = Instantiate(nCornerPrefab);
                         }
 
-                        Vector3 quaternion = newCorner.transform.rotation.eulerAngles;
-                        if (top && right) quaternion += new Vector3(0, 0, 90);
-                        if (top && left) quaternion += new Vector3(0, 0, 180);
-                        if (bottom && left) quaternion += new Vector3(0, 0, 270);
+                        Vector3 eulerAngles = newCorner.transform.rotation.eulerAngles;
+                        if (top && right) eulerAngles += new Vector3(0, 0, 90);
+                        if (top && left) eulerAngles += new Vector3(0, 0, 180);
+                        if (bottom && left) eulerAngles += new Vector3(0, 0, 270);
 
                         newCorner.transform.position = pos;
                         newCorner.transform.parent = levelObjects.transform.GetChild(0);
-                        newCorner.transform.GetChild(1).rotation = Quaternion.Euler(quaternion);
-                        newCorner.transform.GetChild(2).rotation = Quaternion.Euler(quaternion);
+                        newCorner.transform.GetChild(1).rotation = Quaternion.Euler(eulerAngles);
+                        newCorner.transform.GetChild(2).rotation = Quaternion.Euler(eulerAngles);
                         levelTileMatrix[row, column] = newCorner;
                         newCorner.GetComponent<Item>().top = top;
                         newCorner.GetComponent<Item>().right = right;

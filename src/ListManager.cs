@@ -286,23 +286,23 @@ public class ListManager
                 {
                     if (i != 0)
                     {
-                        TouchManager.touch.CrossRoadInstante(lines[j].line[i], lines[j].index, index);
+                        TouchManager.touch.CrossRoadInstantiate(lines[j].line[i], lines[j].index, index);
                     }
                 }
                 else
                 {
                     for (int ii = 0; ii < lastLine.Count - 1; ii++)
                     {
-                        Vector2[] aa = new Vector2[2];
-                        aa[0] = lines[j].line[i];
-                        aa[1] = lines[j].line[i + 1];
-                        Vector2[] bb = new Vector2[2];
-                        bb[0] = lastLine[ii];
-                        bb[1] = lastLine[ii + 1];
-                        if (LineIntersect.Intersect(aa, bb))
+                        Vector2[] segment = new Vector2[2];
+                        segment[0] = lines[j].line[i];
+                        segment[1] = lines[j].line[i + 1];
+                        Vector2[] lastSegment = new Vector2[2];
+                        lastSegment[0] = lastLine[ii];
+                        lastSegment[1] = lastLine[ii + 1];
+                        if (LineIntersect.Intersect(segment, lastSegment))
                         {
                             var vector = -(lastLine[ii] - lastLine[ii + 1]) / 2 + lastLine[ii];
-                            TouchManager.touch.CrossRoadInstante(vector, lines[j].index, index);
+                            TouchManager.touch.CrossRoadInstantiate(vector, lines[j].index, index);
                         }
                     }
                 }

@@ -45,8 +45,8 @@ public class SaveLoadManager : MonoBehaviour
 
     public void Save(int level)
     {
-        LevelData someClass = new LevelData();
-        someClass.level = level;
+        LevelData levelData = new LevelData();
+        levelData.level = level;
         TempAdd();
         #region lineSave
 
@@ -54,7 +54,7 @@ public class SaveLoadManager : MonoBehaviour
         {
             LineVector myLine = new LineVector();
             myLine.vector = line;
-            someClass.obsLine.Add(myLine);
+            levelData.obsLine.Add(myLine);
         }
 
         #endregion
@@ -74,7 +74,7 @@ public class SaveLoadManager : MonoBehaviour
                 myCell.matrixPosition.row = matrix.row;
                 myCell.matrixPosition.column = matrix.column;
 
-                foreach (Cell cell in someClass.cellList)
+                foreach (Cell cell in levelData.cellList)
                 {
                     if (cell.matrixPosition.row == matrix.row && cell.matrixPosition.column == matrix.column)
                     {
@@ -117,12 +117,12 @@ public class SaveLoadManager : MonoBehaviour
 
                 if (addToList)
                 {
-                    someClass.cellList.Add(myCell);
+                    levelData.cellList.Add(myCell);
                 }
             }
         }
 
-        string json = JsonUtility.ToJson(someClass, true);
+        string json = JsonUtility.ToJson(levelData, true);
         string savePath = Path.Combine(Application.dataPath, "Resources");
         savePath = Path.Combine(savePath, "level" + level + ".txt");
         using (FileStream fileStream = new FileStream(savePath, FileMode.Create))

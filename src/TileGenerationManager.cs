@@ -95,9 +95,9 @@ public class TileGenerationManager : MonoBehaviour
     {        
         while(availableTileList.Count != 0)
         {
-            GameObject temp = availableTileList[0];
+            GameObject availableTile = availableTileList[0];
             availableTileList.RemoveAt(0);
-            DestroyImmediate(temp);
+            DestroyImmediate(availableTile);
         }
     }
 }

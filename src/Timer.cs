@@ -184,7 +184,7 @@ public class Timer : MonoBehaviour
 
     void DeleteCross(int index)
     {
-        bool flag = false;
+        bool removed = false;
 
         for (int i = 0; i < TouchManager.touch.crossroads.Count; i++)
         {
@@ -202,7 +202,7 @@ public class Timer : MonoBehaviour
                         TouchManager.touch.crossroads[i].ResumeStoppedCars();
                         TouchManager.touch.crossroads.RemoveAt(i);
                         TouchManager.touch.crossRoadList.RemoveAt(i);
-                        flag = true;
+                        removed = true;
                     }
                     else
                     {
@@ -212,9 +212,9 @@ public class Timer : MonoBehaviour
 
             }
 
-            if (flag == true)
+            if (removed == true)
             {
-                flag = false;
+                removed = false;
 
                 i--;
             }

@@ -67,7 +67,7 @@ public class TouchManager : MonoBehaviour
             {
                 if (tempTarget != null && ListManager.CompareElements(touchGridList.Last(), LevelCreationManager.levelCreationManager.targets))
                 {
-                    SuccesLine();
+                    SuccessLine();
                 }
                 else if (Input.GetMouseButtonUp(0))
                 {
@@ -84,7 +84,7 @@ public class TouchManager : MonoBehaviour
         if (tile && Input.GetMouseButton(0))
             AddTile(Input.mousePosition);
     }
-    void SuccesLine()
+    void SuccessLine()
     {
         ListManager listManager = new ListManager();
         listManager.CrossRoad(touchGridList, tempIndex);
@@ -104,17 +104,17 @@ public class TouchManager : MonoBehaviour
     }
     void FailLine()
     {
-        Timer temp = new Timer();
+        Timer timer = new Timer();
         foreach (var item in GameManager.timerList)
         {
             if (item.index == tempIndex)
             {
-                temp = item;
+                timer = item;
                 break;
             }
         }
-        if (temp.targetIsTouched == false)
-            temp.LabelState(tempIndex, true);
+        if (timer.targetIsTouched == false)
+            timer.LabelState(tempIndex, true);
         DirectionReset();
         HandMove.handMove.ColorAlpha(1);
         TutorialManager.tutorialManager.NextAction(TutorialManager.TutorialAction.DrawingStop);
@@ -122,7 +122,7 @@ public class TouchManager : MonoBehaviour
         isTouch = false;
         GameManager.ControlSourceUpdate();
     }
-    void CountuneLine()
+    void ContinueLine()
     {
         if (touchGridList.Count > 1)
         {
@@ -228,9 +228,9 @@ public class TouchManager : MonoBehaviour
             TutorialManager.tutorialManager.NextAction(TutorialManager.TutorialAction.UseTileBuff);
             Vector3 tempVector = hit.collider.transform.position;
             DataSave.SetTileCount(-1);
-            int columbIndex = Mathf.RoundToInt(tempVector.x + 4);
-            int rowIndex = Mathf.RoundToInt(6 - tempVector.y);
-            TileGenerationManager.tileGenerationManager.PutTile(columbIndex, rowIndex);
+            int rowIndex = Mathf.RoundToInt(tempVector.x + 4);
+            int columnIndex = Mathf.RoundToInt(6 - tempVector.y);
+            TileGenerationManager.tileGenerationManager.PutTile(rowIndex, columnIndex);
             tile = false;
             GetComponent<UIControl>().ExitBuffButton();
             AnalyticsManager.LogUse_tileEvent(LevelManager.manager.currentLevel);
@@ -249,7 +249,7 @@ public class TouchManager : MonoBehaviour
                 hit.collider.tag == "Node" && touchGridList.Count != 0
              )
             {
-                CountuneLine();
+                ContinueLine();
                 if (!ListManager.CompareElements(tempVector, LevelCreationManager.levelCreationManager.buttons) &&
                 !ListManager.CompareElements(tempVector, LevelCreationManager.levelCreationManager.targets)
                 )
@@ -280,16 +280,16 @@ public class TouchManager : MonoBehaviour
                                     return;
                                 touchGridList.Clear();
                                 DeleteLine();
-								Vector3 buttonTemplate = item.transform.position;
+								Vector3 buttonPosition = item.transform.position;
 								item.transform.position = hit.transform.position;
-								hit.transform.position = buttonTemplate;
+								hit.transform.position = buttonPosition;
                                 LevelCreationManager.levelCreationManager.buttons.Clear();
 								LevelCreationManager.levelCreationManager.targets.Clear();                          
-                                foreach (var buttons in GameManager.buttonList) {
-									LevelCreationManager.levelCreationManager.buttons.Add(buttons.transform.position.ChangeZ(0));
+                                foreach (var source in GameManager.buttonList) {
+									LevelCreationManager.levelCreationManager.buttons.Add(source.transform.position.ChangeZ(0));
                                 }
-								foreach (var items in GameManager.timerList) {
-									LevelCreationManager.levelCreationManager.targets.Add(items.transform.position.ChangeZ(0));
+								foreach (var timer in GameManager.timerList) {
+									LevelCreationManager.levelCreationManager.targets.Add(timer.transform.position.ChangeZ(0));
                                 }
 								
 								hit.transform.GetComponent<Timer>().timeLabel.GetComponent<SelfAnimation>().TimerAnim();
@@ -665,11 +665,11 @@ public class TouchManager : MonoBehaviour
             }
             else
             {
-                Vector3 foo = GetDistanceNeigbor(newList.Last(), last);
-                if (foo != new Vector3(100, 100, 100))
+                Vector3 neighbour = GetDistanceNeighbor(newList.Last(), last);
+                if (neighbour != new Vector3(100, 100, 100))
                 {
-                    newList.Add(foo);
-                    lookNode.Add(foo);
+                    newList.Add(neighbour);
+                    lookNode.Add(neighbour);
                 }
                 else
                 {
@@ -681,68 +681,68 @@ public class TouchManager : MonoBehaviour
         }
     }
 
-    public Vector3 GetDistanceNeigbor(Vector3 node, Vector3 target)
+    public Vector3 GetDistanceNeighbor(Vector3 node, Vector3 target)
     {
-        Vector3 _temp = node;
-        Vector3 _node = new Vector3(100, 100, 100);
-        float _dist = 1000;
+        Vector3 neighbour = node;
+        Vector3 nearest = new Vector3(100, 100, 100);
+        float nearestDistance = 1000;
         for (int i = 0; i < 4; i++)
         {
 
             if (i == 0)
             {
-                _temp += Vector3.down;
+                neighbour += Vector3.down;
                 if (
-                    OpenNode(_temp) && !lookNode.Contains(_temp))
+                    OpenNode(neighbour) && !lookNode.Contains(neighbour))
                 {
-                    if (_dist > Vector3.Distance(_temp, last))
+                    if (nearestDistance > Vector3.Distance(neighbour, last))
                     {
-                        _node = _temp;
-                        _dist = Vector3.Distance(_temp, last);
+                        nearest = neighbour;
+                        nearestDistance = Vector3.Distance(neighbour, last);
                     }
                 }
 
             }
             if (i == 1)
             {
-                _temp += Vector3.up;
-                if (OpenNode(_temp) && !lookNode.Contains(_temp))
+                neighbour += Vector3.up;
+                if (OpenNode(neighbour) && !lookNode.Contains(neighbour))
                 {
-                    if (_dist > Vector3.Distance(_temp, last))
+                    if (nearestDistance > Vector3.Distance(neighbour, last))
                     {
-                        _node = _temp;
-                        _dist = Vector3.Distance(_temp, last);
+                        nearest = neighbour;
+                        nearestDistance = Vector3.Distance(neighbour, last);
                     }
                 }
             }
             if (i == 2)
             {
-                _temp += Vector3.left;
-                if (OpenNode(_temp) && !lookNode.Contains(_temp))
+                neighbour += Vector3.left;
+                if (OpenNode(neighbour) && !lookNode.Contains(neighbour))
                 {
-                    if (_dist > Vector3.Distance(_temp, last))
+                    if (nearestDistance > Vector3.Distance(neighbour, last))
                     {
-                        _node = _temp;
-                        _dist = Vector3.Distance(_temp, last);
+                        nearest = neighbour;
+                        nearestDistance = Vector3.Distance(neighbour, last);
                     }
                 }
             }
             if (i == 3)
             {
-                _temp += Vector3.right;
-                if (OpenNode(_temp) && !lookNode.Contains(_temp))
+                neighbour += Vector3.right;
+                if (OpenNode(neighbour) && !lookNode.Contains(neighbour))
                 {
-                    if (_dist > Vector3.Distance(_temp, last))
+                    if (nearestDistance > Vector3.Distance(neighbour, last))
                     {
-                        _node = _temp;
-                        _dist = Vector3.Distance(_temp, last);
+                        nearest = neighbour;
+                        nearestDistance = Vector3.Distance(neighbour, last);
                     }
                 }
             }
-            _temp = node;
+            neighbour = node;
 
         }
-        return _node;
+        return nearest;
     }
     public void SetLine()
     {
@@ -761,26 +761,26 @@ public class TouchManager : MonoBehaviour
     }
 
 
-    public void CrossRoadInstante(Vector2 vector2, int index1, int index2)
+    public void CrossRoadInstantiate(Vector2 vector2, int index1, int index2)
     {
-        Vector3 vect3 = vector2;
+        Vector3 position = vector2;
 
-        if (!crossRoadList.Contains(vect3) && !tunnelList.Contains(vect3))
+        if (!crossRoadList.Contains(position) && !tunnelList.Contains(position))
         {
-            GameObject tempointgo = Instantiate(crossRoad, vect3 + new Vector3(0, 0, -2), Quaternion.identity);
-            tempointgo.transform.SetParent(levelObjects.transform.GetChild(7));
-            tempointgo.GetComponent<Crossroad>().lineIndexes.Add(index1);
-            tempointgo.GetComponent<Crossroad>().lineIndexes.Add(index2);
+            GameObject crossroadObject = Instantiate(crossRoad, position + new Vector3(0, 0, -2), Quaternion.identity);
+            crossroadObject.transform.SetParent(levelObjects.transform.GetChild(7));
+            crossroadObject.GetComponent<Crossroad>().lineIndexes.Add(index1);
+            crossroadObject.GetComponent<Crossroad>().lineIndexes.Add(index2);
 
 
 
-            crossRoadList.Add(vect3);
-            crossroads.Add(tempointgo.GetComponent<Crossroad>());
+            crossRoadList.Add(position);
+            crossroads.Add(crossroadObject.GetComponent<Crossroad>());
 
         }
-        else if (!tunnelList.Contains(vect3) && !crossroads[ListManager.IndexElements(crossRoadList, vect3)].lineIndexes.Contains(index2))
+        else if (!tunnelList.Contains(position) && !crossroads[ListManager.IndexElements(crossRoadList, position)].lineIndexes.Contains(index2))
         {
-            crossroads[ListManager.IndexElements(crossRoadList, vect3)].lineIndexes.Add(index2);
+            crossroads[ListManager.IndexElements(crossRoadList, position)].lineIndexes.Add(index2);
         }
 
     }
