@@ -74,7 +74,7 @@ public class BuffControl : MonoBehaviour
             case 0:
                 ActivateBuffs(0);
                 ActivateBuffAmountTexts(0, true);
-                resetButton.GetComponent<RectTransform>().anchoredPosition = new Vector3(-85, 90, 0);
+                resetButton.GetComponent<RectTransform>().anchoredPosition = reset_pos[0];
                 tunnelButton.GetComponent<RectTransform>().anchoredPosition = new Vector3(-400, -140, 0);
                 tileButton.GetComponent<RectTransform>().anchoredPosition = new Vector3(-190, -140, 0);
                 numOfBuffs = 0;
@@ -82,17 +82,17 @@ public class BuffControl : MonoBehaviour
             case 1:
                 ActivateBuffs(1);
                 ActivateBuffAmountTexts(1, true);
-                tunnelButton.GetComponent<RectTransform>().anchoredPosition = new Vector3(-190, 90, 0);
-                resetButton.GetComponent<RectTransform>().anchoredPosition = new Vector3(20, 90, 0);
+                tunnelButton.GetComponent<RectTransform>().anchoredPosition = tunnel_pos[1];
+                resetButton.GetComponent<RectTransform>().anchoredPosition = reset_pos[1];
                 tileButton.GetComponent<RectTransform>().anchoredPosition = new Vector3(-190, -140, 0);
                 numOfBuffs = 1;
                 break;
             case 2:
                 ActivateBuffs(2);
                 ActivateBuffAmountTexts(2, true);
-                tunnelButton.GetComponent<RectTransform>().anchoredPosition = new Vector3(-295, 90, 0);
-                tileButton.GetComponent<RectTransform>().anchoredPosition = new Vector3(-85, 90, 0);
-                resetButton.GetComponent<RectTransform>().anchoredPosition = new Vector3(125, 90, 0);
+                tunnelButton.GetComponent<RectTransform>().anchoredPosition = tunnel_pos[2];
+                tileButton.GetComponent<RectTransform>().anchoredPosition = tile_pos[2];
+                resetButton.GetComponent<RectTransform>().anchoredPosition = reset_pos[2];
                 numOfBuffs = 2;
                 break;
             default:
