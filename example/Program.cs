@@ -1,5 +1,5 @@
 // The start: builds the scene (Scene.cs), runs the player loop of the engine stand-in and plays the game from
-// commands typed on standard input, one a line (see DESIGN.md, "The start's commands"). Host part only.
+// commands typed on standard input, one a line (see README.md). Host part only.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -6,11 +6,11 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Issue 4, jobs 1-6: the stage list, drawing roads, swapping, crossroads and crashes, passing and saving a level,
-// deleting a road; then the board's rule tests and the saved progress over a restart.
-// Level 3 (DESIGN.md "Levels"): blue (-1,0) -> (1,0), red (0,-1) -> (0,1); stars (0,0) (1,-1) (2,0), gem (2,1).
+// The stage list, drawing roads, swapping, crossroads and crashes, passing and saving a level, deleting a road;
+// then the board's rule tests and the saved progress over a restart.
+// Level 3: blue (-1,0) -> (1,0), red (0,-1) -> (0,1); stars (0,0) (1,-1) (2,0), gem (2,1).
 
-public class StageListJob : SceneTest
+public class StageListTests : SceneTest
 {
     [Fact]
     public void StageListOpensUnlockedStagesWithTheirStars()
@@ -36,9 +36,9 @@ public class StageListJob : SceneTest
     }
 }
 
-public class DrawingJob : SceneTest
+public class DrawingTests : SceneTest
 {
-    public DrawingJob() : base(("levelCount", 3)) { }
+    public DrawingTests() : base(("levelCount", 3)) { }
 
     [Fact]
     public void RoadRunsFromASourceToItsTargetOnly()
@@ -61,9 +61,9 @@ public class DrawingJob : SceneTest
     }
 }
 
-public class SwappingJob : SceneTest
+public class SwappingTests : SceneTest
 {
-    public SwappingJob() : base(("levelCount", 3)) { }
+    public SwappingTests() : base(("levelCount", 3)) { }
 
     [Fact]
     public void TappedTargetSwapsWithItsSourceUntilTheCarsStart()
@@ -84,9 +84,9 @@ public class SwappingJob : SceneTest
     }
 }
 
-public class CrashJob : SceneTest
+public class CrashTests : SceneTest
 {
-    public CrashJob() : base(("levelCount", 3)) { }
+    public CrashTests() : base(("levelCount", 3)) { }
 
     [Fact]
     public void CarsMeetingOnACrossroadStopAndLoseTheirRoads()
@@ -106,9 +106,9 @@ public class CrashJob : SceneTest
     }
 }
 
-public class PassingJob : SceneTest
+public class PassingTests : SceneTest
 {
-    public PassingJob() : base(("levelCount", 3), ("BuffButton", 2)) { }
+    public PassingTests() : base(("levelCount", 3), ("BuffButton", 2)) { }
 
     // Progress-bar pieces whose tick (car arrived) shows.
     static int Ticks() => Enumerable.Range(0, Scene.ProgressBarParent.transform.childCount)
@@ -145,9 +145,9 @@ public class PassingJob : SceneTest
     }
 }
 
-public class DeleteRoadJob : SceneTest
+public class DeleteRoadTests : SceneTest
 {
-    public DeleteRoadJob() : base(("levelCount", 3), ("BuffButton", 2)) { }
+    public DeleteRoadTests() : base(("levelCount", 3), ("BuffButton", 2)) { }
 
     [Fact]
     public void DoubleTapDeletesARoadUnlessABuffIsOnOrTheLevelIsDone()

@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Issue 4, jobs 7-12 (buffs, pop-ups and resets, tutorials, timers, the level editor, the small components) and the
+// Buffs, pop-ups and resets, tutorials, timers, the level editor, the small components, and the
 // rule tests of level building, offered tiles and tutorial order.
 static class Shown
 {

@@ -7,7 +7,7 @@ using UnityEngine.Purchasing;
 using Xunit;
 using static ShopText;
 
-// Issue 5: trade, store, ads, notifications and analytics, through the start's commands.
+// Trade, store, ads, notifications and analytics, through the start's commands.
 static class ShopText
 {
     public static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;
